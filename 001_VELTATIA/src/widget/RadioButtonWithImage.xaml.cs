@@ -1,0 +1,64 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using App.Strings;
+
+namespace VELTATIA.widget
+{
+    public partial class RadioButtonWithImage : UserControl, INotifyPropertyChanged
+    {
+        public string Label { get; set; }
+        private bool _isSelected;
+        public bool IsSelected 
+        { 
+            get => _isSelected;
+            set
+            {
+                // Change notification fires only on a real change. This keeps the two-way binding
+                // with the inner RadioButton from echoing the same value back.
+                if (_isSelected != value)
+                {
+                    _isSelected = value;
+                    OnPropertyChanged(StringPool.GetString224());
+                }
+            }
+        }
+        public string ImagePath { get; set; }
+        public int id { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        public event RoutedEventHandler Checked;
+        public event RoutedEventHandler Unchecked;
+        public event RoutedEventHandler Click;
+
+        public RadioButtonWithImage()
+        {
+            InitializeComponent();
+            // The inner XAML binds to this control's own properties, so DataContext must stay this
+            // instance.
+            DataContext = this;
+        }
+
+        private void RadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            // Events are re-raised with this control as the sender and fresh arguments, so
+            // handlers never see the inner RadioButton.
+            Checked?.Invoke(this, new RoutedEventArgs());
+        }
+
+        private void RadioButton_Unchecked(object sender, RoutedEventArgs e)
+        {
+            Unchecked?.Invoke(this, new RoutedEventArgs());
+        }
+
+        private void RadioButton_Click(object sender, RoutedEventArgs e)
+        {
+            Click?.Invoke(this, new RoutedEventArgs());
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
