@@ -207,7 +207,7 @@ namespace fendeLin
 
             // The scene fixer runs before any scene data is read, so the values below reflect the
             // fixed scene.
-            maxScripts.maxFileOptimization.cylafenMaxFileFixer();
+            maxScripts.maxFileOptimization.fenmeZo();
 
             // A new object each time, so no field from an earlier parse survives.
             vrParamInfo = new VRParams();
@@ -251,7 +251,7 @@ namespace fendeLin
         static bool InitCoronaData()
         {
             initParserMs();
-            maxScripts.maxFileOptimization.cylafenMaxFileFixer();
+            maxScripts.maxFileOptimization.fenmeZo();
 
             string spVer = maxScriptFunction.GetMaxSpVer();
 
