@@ -35,4 +35,28 @@ namespace VELTATIA.widget
         No,
         Understood
     }
+
+    /// <summary>
+    /// The panel's message boxes, each shown modally through MessageBoxWindow.
+    /// </summary>
+    public static class CustomMessageBox
+    {
+        public static CustomMessageBoxResult ShowOk(string messageBoxText, string caption)
+        {
+            return MessageBoxWindow.Show(messageBoxText, caption, CustomMessageBoxButton.OK, CustomMessageBoxIcon.Info, false);
+        }
+
+        public static CustomMessageBoxResult ShowOkCancel(string messageBoxText, string caption)
+        {
+            return MessageBoxWindow.Show(messageBoxText, caption, CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.Question, false);
+        }
+
+        /// <summary>
+        /// OK gives OK only once "do not show again" is ticked; the × gives Cancel.
+        /// </summary>
+        public static CustomMessageBoxResult ShowWithCheckBox(string messageBoxText, string caption)
+        {
+            return MessageBoxWindow.Show(messageBoxText, caption, CustomMessageBoxButton.OK, CustomMessageBoxIcon.Info, true);
+        }
+    }
 }

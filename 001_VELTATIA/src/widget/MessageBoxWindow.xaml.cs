@@ -44,6 +44,35 @@ namespace VELTATIA.widget
             this.Result = CustomMessageBoxResult.None;
         }
 
+        /// <summary>
+        /// Shows the box modally and returns its Result. The values are set first and DataContext
+        /// is then assigned again, so the bindings read them. With the check box, the hidden
+        /// agree box stands ticked, so that OK, which "do not show again" enables, gives OK.
+        /// </summary>
+        public static CustomMessageBoxResult Show(string messageBoxText, string caption, CustomMessageBoxButton buttonType, CustomMessageBoxIcon icon, bool withCheckBox)
+        {
+            MessageBoxWindow messageBoxWindow = new MessageBoxWindow();
+            messageBoxWindow.MessageBoxText = messageBoxText;
+            messageBoxWindow.MessageBoxTitle = caption;
+            messageBoxWindow.ButtonType = buttonType;
+            messageBoxWindow.MessageTypeIcon = icon;
+            messageBoxWindow.SetButtonVisibility(buttonType, messageBoxWindow);
+            messageBoxWindow.SetIconImage(icon, messageBoxWindow);
+            if (withCheckBox)
+            {
+                messageBoxWindow.NotShowCheckBoxVisibility = Visibility.Visible;
+                messageBoxWindow.AgreeCheckBoxChecked = true;
+            }
+            else
+            {
+                messageBoxWindow.OkButtonEnabled = true;
+            }
+            messageBoxWindow.DataContext = null;
+            messageBoxWindow.DataContext = messageBoxWindow;
+            messageBoxWindow.ShowDialog();
+            return messageBoxWindow.Result;
+        }
+
         protected override void OnSourceInitialized(System.EventArgs e)
         {
             base.OnSourceInitialized(e);
