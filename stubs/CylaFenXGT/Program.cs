@@ -1,0 +1,151 @@
+// Working replacement for the desktop client CylaFenXGT.exe. On start it writes its registry
+// settings as its installer would, makes sure its install folder (this program's folder) holds the
+// scripts\3dsmax\*.mse files, then listens on 127.0.0.1:46155 (46255 for brand 1, the first
+// argument). On that one port it answers HTTP GET /user/config, /user/infos and /vip/scheme from
+// settings.json, and takes raw job submissions (a 4-byte little-endian length, then the UTF-8
+// JSON), storing each one in jobs\. The shipped .mse scripts are hidden: the files made here
+// hold stand-in text, encrypted with the library's own FileEncryptionHelper and key.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using fendeLin.maxScripts;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+
+namespace CylaFenXGT
+{
+    public static class Program
+    {
+        const string ScriptKey = "KEY_PLACEHOLDER_0123456789ABCDEF";
+        static readonly string InstallDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
+
+        public static void Main(string[] args)
+        {
+            int brand = args.Length > 0 ? int.Parse(args[0]) : 0;
+            JObject settings = Settings();
+            string cache = Path.Combine(InstallDir, "cache");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valroro\CylaFenXGT\Settings"))
+            {
+                key.SetValue("InstallDir", InstallDir);
+                key.SetValue("Language", (string)settings["Language"]);
+                key.SetValue("version", (string)settings["version"]);
+                key.SetValue("CGCache", Path.Combine(cache, "CGCache"));
+                key.SetValue("SPCache", Path.Combine(cache, "SPCache"));
+            }
+            if (brand == 1)
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\2527232b-1b71-5b60-a803-a34afe942ef4"))
+                {
+                    key.SetValue("InstallDir", InstallDir);
+                }
+            }
+            string scripts = Path.Combine(InstallDir, "scripts", "3dsmax");
+            Directory.CreateDirectory(scripts);
+            Directory.CreateDirectory(Path.Combine(InstallDir, "jobs"));
+            foreach (string name in new[] { "parserfile", "pluginsmatch", "fenmeZo", "optimizationPlan" })
+            {
+                string mse = Path.Combine(scripts, name + ".mse");
+                if (!File.Exists(mse))
+                {
+                    string plain = Path.GetTempFileName();
+                    File.WriteAllText(plain, "-- stand-in for " + name + ".mse: the shipped script is hidden and not recreated\r\n");
+                    FileEncryptionHelper.EncryptFile(plain, mse, ScriptKey);
+                    File.Delete(plain);
+                }
+            }
+
+            var listener = new TcpListener(IPAddress.Loopback, brand == 1 ? 46255 : 46155);
+            listener.Start();
+            Console.WriteLine("CylaFenXGT listening on " + listener.LocalEndpoint + ", install folder " + InstallDir);
+            while (true)
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    try
+                    {
+                        Serve(client.GetStream());
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("request failed: " + ex.Message);
+                    }
+                }
+            }
+        }
+
+        static JObject Settings()
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(InstallDir, "settings.json")));
+        }
+
+        static void Serve(NetworkStream stream)
+        {
+            byte[] head = ReadExactly(stream, 4);
+            if (Encoding.ASCII.GetString(head) != "GET ")
+            {
+                int length = BitConverter.ToInt32(head, 0);
+                string job = Encoding.UTF8.GetString(ReadExactly(stream, length));
+                string file = Path.Combine(InstallDir, "jobs", "job-" + DateTime.Now.ToString("yyyyMMdd-HHmmss-fffffff") + ".json");
+                File.WriteAllText(file, job, new UTF8Encoding(false));
+                Console.WriteLine("job stored: " + file);
+                return;
+            }
+            var reader = new StreamReader(stream, Encoding.ASCII);
+            string target = reader.ReadLine().Split(' ')[0];
+            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+
+            Uri uri = new Uri("http://127.0.0.1" + target);
+            JObject settings = Settings();
+            var answer = new JObject();
+            int status = 200;
+            if (uri.AbsolutePath == "/user/config")
+            {
+                foreach (string name in new[] { "ResultDirType", "ResultDir", "CustomProjectEn", "ProjectManager", "ProjectManager2" })
+                {
+                    answer[name] = settings[name];
+                }
+            }
+            else if (uri.AbsolutePath == "/user/infos")
+            {
+                answer["token"] = settings["token"];
+                answer["userId"] = settings["userId"];
+            }
+            else if (uri.AbsolutePath == "/vip/scheme")
+            {
+                string schemeId = System.Web.HttpUtility.ParseQueryString(uri.Query)["schemeId"] ?? "";
+                JToken size = settings["schemes"]?[schemeId];
+                if (size != null)
+                {
+                    answer["size"] = size;
+                }
+            }
+            else
+            {
+                status = 404;
+            }
+            byte[] body = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
+            string header = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: application/json; charset=utf-8\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+            byte[] headerBytes = Encoding.ASCII.GetBytes(header);
+            stream.Write(headerBytes, 0, headerBytes.Length);
+            stream.Write(body, 0, body.Length);
+        }
+
+        static byte[] ReadExactly(Stream stream, int count)
+        {
+            byte[] buffer = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(buffer, read, count - read);
+                if (n == 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return buffer;
+        }
+    }
+}
