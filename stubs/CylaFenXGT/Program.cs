@@ -26,20 +26,19 @@ namespace CylaFenXGT
             int brand = args.Length > 0 ? int.Parse(args[0]) : 0;
             JObject settings = Settings();
             string cache = Path.Combine(InstallDir, "cache");
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valroro\CylaFenXGT\Settings"))
+            // Brand 1's installer writes only the Uninstall key that thirdKey(1) reads.
+            string keyPath = brand == 1 ? @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\2527232b-1b71-5b60-a803-a34afe942ef4" : @"SOFTWARE\Valroro\CylaFenXGT\Settings";
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(keyPath))
             {
                 key.SetValue("InstallDir", InstallDir);
-                key.SetValue("Language", (string)settings["Language"]);
-                key.SetValue("version", (string)settings["version"]);
-                key.SetValue("CGCache", Path.Combine(cache, "CGCache"));
-                key.SetValue("SPCache", Path.Combine(cache, "SPCache"));
-            }
-            if (brand == 1)
-            {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\2527232b-1b71-5b60-a803-a34afe942ef4"))
+                if (brand != 1)
                 {
-                    key.SetValue("InstallDir", InstallDir);
+                    key.SetValue("Language", (string)settings["Language"]);
+                    key.SetValue("version", (string)settings["version"]);
+                    key.SetValue("CGCache", Path.Combine(cache, "CGCache"));
+                    key.SetValue("SPCache", Path.Combine(cache, "SPCache"));
                 }
+                key.Flush();
             }
             string scripts = Path.Combine(InstallDir, "scripts", "3dsmax");
             Directory.CreateDirectory(scripts);
