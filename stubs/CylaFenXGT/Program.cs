@@ -6,6 +6,7 @@
 // JSON), storing each one in jobs\. The shipped .mse scripts are hidden: the files made here
 // hold stand-in text, encrypted with the library's own FileEncryptionHelper and key.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,6 +14,7 @@ using System.Text;
 using fendeLin.maxScripts;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
+using Stubs;
 
 namespace CylaFenXGT
 {
@@ -91,30 +93,25 @@ namespace CylaFenXGT
                 Console.WriteLine("job stored: " + file);
                 return;
             }
-            var reader = new StreamReader(stream, Encoding.ASCII);
-            string target = reader.ReadLine().Split(' ')[0];
-            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-
-            Uri uri = new Uri("http://127.0.0.1" + target);
+            LoopbackHttp request = LoopbackHttp.Read(stream, "GET ");
             JObject settings = Settings();
             var answer = new JObject();
             int status = 200;
-            if (uri.AbsolutePath == "/user/config")
+            if (request.Url.AbsolutePath == "/user/config")
             {
                 foreach (string name in new[] { "ResultDirType", "ResultDir", "CustomProjectEn", "ProjectManager", "ProjectManager2" })
                 {
                     answer[name] = settings[name];
                 }
             }
-            else if (uri.AbsolutePath == "/user/infos")
+            else if (request.Url.AbsolutePath == "/user/infos")
             {
                 answer["token"] = settings["token"];
                 answer["userId"] = settings["userId"];
             }
-            else if (uri.AbsolutePath == "/vip/scheme")
+            else if (request.Url.AbsolutePath == "/vip/scheme")
             {
-                string schemeId = System.Web.HttpUtility.ParseQueryString(uri.Query)["schemeId"] ?? "";
-                JToken size = settings["schemes"]?[schemeId];
+                JToken size = settings["schemes"]?[request.Query["schemeId"] ?? ""];
                 if (size != null)
                 {
                     answer["size"] = size;
@@ -124,11 +121,7 @@ namespace CylaFenXGT
             {
                 status = 404;
             }
-            byte[] body = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
-            string header = "HTTP/1.1 " + status + (status == 200 ? " OK" : " Not Found") + "\r\nContent-Type: application/json; charset=utf-8\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
-            byte[] headerBytes = Encoding.ASCII.GetBytes(header);
-            stream.Write(headerBytes, 0, headerBytes.Length);
-            stream.Write(body, 0, body.Length);
+            LoopbackHttp.Respond(stream, status, answer.ToString(Newtonsoft.Json.Formatting.None), new Dictionary<string, string>());
         }
 
         static byte[] ReadExactly(Stream stream, int count)
