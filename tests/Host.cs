@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Farm;
 using fendeLin;
 using Newtonsoft.Json;
 using Xunit;
@@ -12,13 +13,14 @@ namespace Tests
 {
     /// <summary>
     /// The host's part, as 3ds Max's launcher does it, on the stand-ins: the client replacement
-    /// started from an install folder of its own, thirdKey(0), and init(2022) with
-    /// ManagedServices.dll and scene.json in the current folder.
+    /// started from an install folder of its own, the farm's hosts routed to the farm stand-in,
+    /// thirdKey(0), and init(2022) with ManagedServices.dll and scene.json in the current folder.
     /// </summary>
     public class Host : IDisposable
     {
         public static readonly string RunDir = AppDomain.CurrentDomain.BaseDirectory;
         public readonly string InstallDir;
+        public readonly FarmServer Farm = new FarmServer(Path.Combine(RunDir, "farm"));
         private readonly Process client;
 
         public Host()
@@ -26,6 +28,7 @@ namespace Tests
             Environment.CurrentDirectory = RunDir;
             InstallDir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
             client = StartClient(0, InstallDir);
+            FarmHosts.Register(Farm.Port);
             ClientHandler.thirdKey(0);
             Scene(new Dictionary<string, object>());
             Assert.True(maxSDKHandler.init(2022));
@@ -82,6 +85,7 @@ namespace Tests
         public void Dispose()
         {
             client.Kill();
+            Farm.Dispose();
         }
     }
 
