@@ -31,8 +31,8 @@ namespace VELTATIA
         public EditFileListWindow()
         {
             InitializeComponent();
-            DataContext = this;
             ListS = new ObservableCollection<string>();
+            DataContext = this;
         }
 
         #region Tools

@@ -45,7 +45,6 @@ namespace VELTATIA
         public MaxFileRendererSettingWindow()
         {
             InitializeComponent();
-            DataContext = this;
             _dict = CommonUtils.CloudPluginDict(); 
             // Returning here leaves Renderers, ListL and ListR null. The handlers test them for
             // null or rely on an empty selection.
@@ -60,7 +59,6 @@ namespace VELTATIA
                                                       keys.Count));
             // Renderer names are sorted, so index 0 is the first name in default string order.
             Renderers = new ObservableCollection<string>(keys.OrderBy(i => i)); //下拉框列表
-            RendererComboBox.SelectedIndex = 0;
             List<fendeLin.PluginInfo> pl = _dict[Renderers[0]];
             ListL = new ObservableCollection<string>();//左侧试图
             foreach (fendeLin.PluginInfo t in pl)
@@ -72,6 +70,9 @@ namespace VELTATIA
             }
 
             ListR = new ObservableCollection<string>(); //右侧试图
+            // The lists raise no change notification, so they are bound only once they exist.
+            DataContext = this;
+            RendererComboBox.SelectedIndex = 0;
         }
         /// <summary>
         /// 取消退出 关闭窗体

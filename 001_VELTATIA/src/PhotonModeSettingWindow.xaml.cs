@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using App.Strings;
 using VELTATIA.Utils;
+using VELTATIA.model;
 using Properties;
 
 namespace VELTATIA
@@ -29,6 +30,8 @@ namespace VELTATIA
         public PhotonModeSettingWindow()
         {
             InitializeComponent();
+            IrradianceComboBox.ItemsSource = Enum.GetValues(typeof(PhotonReboundType));
+            LightCacheComboBox.ItemsSource = Enum.GetValues(typeof(PhotonReboundType));
             // Setting index 0 raises SelectionChanged, which sets each browse button's state. If
             // the first item is the custom entry, a file dialog opens during construction.
             IrradianceComboBox.SelectedIndex = 0;

@@ -13,7 +13,7 @@ namespace VELTATIA.Utils
 {
     /// <summary>
     /// Static helpers shared by the plug-in panel. Most of them catch their own failures and return
-    /// null, 0 or a fixed fallback string instead of throwing.
+    /// null, 0 or an empty string instead of throwing.
     /// </summary>
     public class CommonUtils
     {
@@ -117,7 +117,7 @@ namespace VELTATIA.Utils
             {
                 string MaxVersion = maxScriptFunction.GetMaxVersion();
                 LogEntry.WriteInfo("3dsMax版本号 :" + MaxVersion);
-                type = ClientHandler.GetDefRenderer("data");
+                type = ClientHandler.GetDefRenderer("");
                 if (type == 0)
                 {//0-false 
                     CustomMessageBox.ShowOk("您的场景文件不支持云渲染，请使用3dsMax自带挂机器渲染功能", "2");
@@ -164,11 +164,11 @@ namespace VELTATIA.Utils
                 plugins = plugins + plugin.name + ":" + plugin.version + ";";
             }
 
-            // The string still equals its prefix only when no plugin was appended. The fixed
-            // fallback string is returned instead of a bare "version|".
+            // The string still equals its prefix only when no plugin was appended. An empty
+            // string is returned instead of a bare "version|".
             if (plugins == MaxVersion + "|")
             {
-                plugins = "data";
+                plugins = "";
             }
 
             LogEntry.WriteInfo("本地插件信息：" + plugins);
@@ -184,7 +184,7 @@ namespace VELTATIA.Utils
         public static string MaxFilePluginSetting(string MaxVersion, List<PluginInfo> filePlugin)
         {
             // Same format as ClientPluginSetting, but a null or empty list is accepted and yields
-            // the fallback string.
+            // an empty string.
             string plugins = MaxVersion + "|";
             if (filePlugin != null && filePlugin.Count > 0)
             {
@@ -195,7 +195,7 @@ namespace VELTATIA.Utils
             }
             if (plugins == MaxVersion + "|")
             {
-                plugins = "data";
+                plugins = "";
             }
 
             LogEntry.WriteInfo("场景插件信息：" + plugins);
@@ -203,17 +203,18 @@ namespace VELTATIA.Utils
         }
 
         /// <summary>
-        /// Expects entries of the form "name|v1,v2" separated by "###". Each entry must contain '|'
-        /// and names must be unique, or Split indexing or Dictionary.Add throws.
+        /// Expects the lines "name|v1,v2" that GetSoftwareList writes for the running 3ds Max, each
+        /// ending "\r\n". Each entry must contain '|' and names must be unique, or Split indexing or
+        /// Dictionary.Add throws.
         /// </summary>
         public static Dictionary<string,List<PluginInfo>> CloudPluginDict()
         {
             Dictionary<string, List<PluginInfo>> cloudDict = new Dictionary<string, List<PluginInfo>>(); 
-            string strAllPlugin = ClientHandler.GetSoftwareList("data");
+            string strAllPlugin = ClientHandler.GetSoftwareList("");
 
-            // An empty segment, such as one after a trailing "###", ends the loop, so anything
+            // An empty segment, such as the one after the last "\r\n", ends the loop, so anything
             // after it is not read.
-            string[] arrAllPlugin = strAllPlugin.Split(new string[] { "###" }, StringSplitOptions.None); 
+            string[] arrAllPlugin = strAllPlugin.Split(new string[] { "\r\n" }, StringSplitOptions.None); 
 
             foreach (var plugin in arrAllPlugin)
             {
@@ -252,9 +253,9 @@ namespace VELTATIA.Utils
         /// <param name="title">窗口标题  -用法 Title ="打开一个文件"</param>
         public static string OpenFileReturnPath(string filter, string title)
         {
-            // Returns the chosen path only when ShowDialog returns true. On cancel or close, the
-            // fixed fallback string is returned.
-            var _path = "data";
+            // Returns the chosen path only when ShowDialog returns true. On cancel or close, an
+            // empty string is returned.
+            var _path = "";
             var dialog = new Microsoft.Win32.OpenFileDialog();
             dialog.Filter = filter;
             dialog.Title = title;
@@ -273,9 +274,9 @@ namespace VELTATIA.Utils
         /// <returns></returns>
         public static string GetFileNameWithExtention(string filePath)
         {
-            // For null or empty input, returns the fixed fallback string instead of calling
+            // For null or empty input, returns an empty string instead of calling
             // Path.GetFileName. For example, "C:\a\b.vrmap" gives "b.vrmap".
-            string fileName = "data";
+            string fileName = "";
             if (!string.IsNullOrEmpty(filePath))
             {
                 fileName = System.IO.Path.GetFileName(filePath);

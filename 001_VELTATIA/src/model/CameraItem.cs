@@ -112,13 +112,13 @@ namespace VELTATIA.model
                     value = 1;
                 }
                 _width = value;
-                OnPropertyChanged("Width");
+                OnPropertyChanged("width");
                 // Height is written to the field, not the property, so the height setter's clamp
                 // and its write back into width are skipped.
                 if(panorama == 1)
                 {
                     _height = _width / 2;
-                    OnPropertyChanged("Height");
+                    OnPropertyChanged("height");
                 }
                 else
                 {
@@ -128,7 +128,7 @@ namespace VELTATIA.model
                         // aspect 1.778 and width 1920, height becomes 1079, because the cast
                         // truncates 1079.87.
                         _height = (int)(value / aspect);
-                        OnPropertyChanged("Height");
+                        OnPropertyChanged("height");
                     }
                 }
 
@@ -154,13 +154,13 @@ namespace VELTATIA.model
                     value = 1;
                 }
                 _height = value;
-                OnPropertyChanged("Height");
+                OnPropertyChanged("height");
                 // Panorama 1 forces 2:1. Width is written directly to the field to avoid
                 // re-entering the width setter.
                 if (panorama == 1)
                 {
                     _width = _height * 2;
-                    OnPropertyChanged("Width");
+                    OnPropertyChanged("width");
                 }
                 else
                 {
@@ -169,7 +169,7 @@ namespace VELTATIA.model
                         // For example, with aspect 1.778 and height 1080, width becomes 1920,
                         // truncated from 1920.24.
                         _width = (int)(value * aspect);
-                        OnPropertyChanged("Width");
+                        OnPropertyChanged("width");
                     }
                 }
                 
@@ -272,7 +272,7 @@ namespace VELTATIA.model
             get { return _photonMode; }
             set {
                 _photonMode = value;
-                OnPropertyChanged("PhotonMode");
+                OnPropertyChanged("photonMode");
                 // Only 0, 1 and 2 build the text. Any other value, or null, keeps the previous
                 // string but still raises the PhotonModeString notification.
                 if (_photonMode == 0)

@@ -7,7 +7,8 @@ namespace VELTATIA.widget
 {
     public partial class RadioButtonWithImage : UserControl, INotifyPropertyChanged
     {
-        public string Label { get; set; }
+        private string _label;
+        public string Label { get => _label; set { _label = value; OnPropertyChanged(nameof(Label)); } }
         private bool _isSelected;
         public bool IsSelected 
         { 
@@ -23,7 +24,8 @@ namespace VELTATIA.widget
                 }
             }
         }
-        public string ImagePath { get; set; }
+        private string _imagePath;
+        public string ImagePath { get => _imagePath; set { _imagePath = value; OnPropertyChanged(nameof(ImagePath)); } }
         public int id { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
