@@ -85,6 +85,8 @@ namespace Tests
         public void Dispose()
         {
             client.Kill();
+            client.WaitForExit();
+            Directory.Delete(InstallDir, true);
             Farm.Dispose();
         }
     }
