@@ -43,20 +43,25 @@ namespace Stubs
             string length;
             if (request.Headers.TryGetValue("Content-Length", out length))
             {
-                byte[] body = new byte[int.Parse(length)];
-                int read = 0;
-                while (read < body.Length)
-                {
-                    int n = stream.Read(body, read, body.Length - read);
-                    if (n == 0)
-                    {
-                        throw new EndOfStreamException();
-                    }
-                    read += n;
-                }
-                request.Body = Encoding.UTF8.GetString(body);
+                request.Body = Encoding.UTF8.GetString(ReadExactly(stream, int.Parse(length)));
             }
             return request;
+        }
+
+        public static byte[] ReadExactly(Stream stream, int count)
+        {
+            byte[] buffer = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(buffer, read, count - read);
+                if (n == 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return buffer;
         }
 
         public static void Respond(Stream stream, int status, string json, Dictionary<string, string> headers)

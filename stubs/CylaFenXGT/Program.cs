@@ -83,11 +83,11 @@ namespace CylaFenXGT
 
         static void Serve(NetworkStream stream)
         {
-            byte[] head = ReadExactly(stream, 4);
+            byte[] head = LoopbackHttp.ReadExactly(stream, 4);
             if (Encoding.ASCII.GetString(head) != "GET ")
             {
                 int length = BitConverter.ToInt32(head, 0);
-                string job = Encoding.UTF8.GetString(ReadExactly(stream, length));
+                string job = Encoding.UTF8.GetString(LoopbackHttp.ReadExactly(stream, length));
                 string file = Path.Combine(InstallDir, "jobs", "job-" + DateTime.Now.ToString("yyyyMMdd-HHmmss-fffffff") + ".json");
                 File.WriteAllText(file, job, new UTF8Encoding(false));
                 Console.WriteLine("job stored: " + file);
@@ -122,22 +122,6 @@ namespace CylaFenXGT
                 status = 404;
             }
             LoopbackHttp.Respond(stream, status, answer.ToString(Newtonsoft.Json.Formatting.None), new Dictionary<string, string>());
-        }
-
-        static byte[] ReadExactly(Stream stream, int count)
-        {
-            byte[] buffer = new byte[count];
-            int read = 0;
-            while (read < count)
-            {
-                int n = stream.Read(buffer, read, count - read);
-                if (n == 0)
-                {
-                    throw new EndOfStreamException();
-                }
-                read += n;
-            }
-            return buffer;
         }
     }
 }
