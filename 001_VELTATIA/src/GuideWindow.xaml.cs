@@ -49,7 +49,11 @@ namespace VELTATIA
                         Exe();
                     }
                     else
+                    {
                         InitializeComponent();
+                        PreviousButton.Visibility = Visibility.Collapsed;
+                        GuideImage.Source = CommonUtils.UrlToImage(string.Format(StringPool.GetString25(), page));
+                    }
 
                 }
             }
