@@ -75,6 +75,7 @@ namespace Tests
             camera.photonMode = 1;
             Assert.Equal(PublicParam.LCName, camera.photonModeString);
             Assert.Contains("photonMode", changed);
+            Assert.Contains("photonModeString", changed);
 
             camera = Camera(800, 600, changed);
             camera.irradiance = @"C:\gi\hall.vrmap";

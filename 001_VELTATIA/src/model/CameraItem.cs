@@ -274,7 +274,7 @@ namespace VELTATIA.model
                 _photonMode = value;
                 OnPropertyChanged("photonMode");
                 // Only 0, 1 and 2 build the text. Any other value, or null, keeps the previous
-                // string but still raises the PhotonModeString notification.
+                // string but still raises the photonModeString notification.
                 if (_photonMode == 0)
                 {
                     _photonModeString = PublicParam.JPName;
@@ -304,7 +304,7 @@ namespace VELTATIA.model
                         _photonModeString = PublicParam.LCName;
                     }
                 }
-                OnPropertyChanged("PhotonModeString");
+                OnPropertyChanged("photonModeString");
             }
 
         }
@@ -316,7 +316,7 @@ namespace VELTATIA.model
             set
             {
                 _photonModeString = value;
-                OnPropertyChanged("PhotonModeString");
+                OnPropertyChanged("photonModeString");
             }
         }
 
