@@ -764,6 +764,7 @@ namespace VELTATIA
                                 if (ck.Label == StringPool.GetString117())
                                 {
                                     ck.IsSelected = true;
+                                    SelectedMode = ck;
                                     break;
                                 }
                             }
