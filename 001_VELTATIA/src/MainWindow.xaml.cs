@@ -78,8 +78,8 @@ namespace VELTATIA
         public MainWindow(Window parentWindow)
         {
             // Setup order matters. UpdateBasicConfig sets isVR, MaxVersion and the gamma value
-            // that ResolveScene and the panels read. LoadInitValue fills Plans before DataContext
-            // is set, so the combo binding finds it. The ini reader must exist before
+            // that ResolveScene and the panels read. LoadInitValue fills Plans and points the plan
+            // combo at it. The ini reader must exist before
             // UpdateConfigWithFile. RefreshButton_Click repeats the same order without recreating
             // the ini reader.
             this.parentWindow = parentWindow; // 获取父窗口
@@ -251,12 +251,13 @@ namespace VELTATIA
             selectAllCheckBox.IsChecked = false;
             // Renderer type 1 is the VR family (see UpdateBasicConfig), so this index starts at
             // zero. Plans is assigned only when the scheme file loads; otherwise it keeps its
-            // previous value.
+            // previous value. The combo is pointed at the new list, since refresh replaces Plans.
             var openscheme = VipScheme.InitReadVipScheme(CommonUtils.CurrentRendererType() - 1);//加载完配置文档之后生效
             if (openscheme)
             {
                 var plans = VipScheme.GetAllPlanNames();
                 Plans = new ObservableCollection<string>(plans);
+                renderModeCombo.ItemsSource = Plans;
             }
         }
 
