@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using fendeLin;
@@ -121,6 +122,23 @@ namespace Tests
             finally
             {
                 host.Settings("CustomProjectEn", 0);
+            }
+        }
+
+        [Fact]
+        public void MillisecondsSinceTheEpochDoNotFollowTheTimeZone()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.InRange(CommonUtils.GetCurrentMillisSecond() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -1000, 0);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
             }
         }
 

@@ -345,8 +345,8 @@ namespace VELTATIA.Utils
         public static long GetCurrentMillisSecond()
         {
             // Ticks are 100 ns units, so dividing by 10000 gives milliseconds since the epoch on
-            // the next line. DateTime.Now is local clock time, not UTC.
-            long currentTimeMillis = DateTime.Now.Ticks;
+            // the next line. UTC, like the epoch, so the local time zone does not shift it.
+            long currentTimeMillis = DateTime.UtcNow.Ticks;
             DateTime dateTimeStart = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             long intResult = (currentTimeMillis - dateTimeStart.Ticks) / 10000;
             return intResult;  
