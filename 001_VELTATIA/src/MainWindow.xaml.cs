@@ -1708,7 +1708,8 @@ namespace VELTATIA
                         LogEntry.WriteInfo(string.Format(StringPool.GetString112(), SelectedModeString, fileSize, fileSize >= 4L * standardOriginalFilesizelimit, !isVR));
                         // 4 × 1073741824 = 4294967296 bytes, and the L suffix keeps the product in
                         // long. Here the check uses the saved file. Cancel stops the submit; OK
-                        // switches the selection to the matching button and carries on.
+                        // switches the selection to the matching button, submits with its name
+                        // and rate on the speed-mode path, and carries on.
                         if (!string.IsNullOrEmpty(SelectedModeString) && (SelectedModeString == StringPool.GetString113() || SelectedModeString == StringPool.GetString114()) && fileSize >= 4L * standardOriginalFilesizelimit)
                         {
                             LogEntry.WriteInfo(StringPool.GetString180()); //写进日志
@@ -1722,6 +1723,11 @@ namespace VELTATIA
                                     {
                                         ck.IsSelected = true;
                                         SelectedMode = ck;
+                                        if (mode)
+                                        {
+                                            OriginCRParamInfo.renderName = ck.Label;
+                                            OriginCRParamInfo.renderRate = speedMode.First(item => item.id == ck.id).queue;
+                                        }
                                         break;
                                     }
                                 }
