@@ -92,14 +92,16 @@ namespace VELTATIA
         private void btnOpenIrradiance_OnClick(object sender, RoutedEventArgs e) 
         {
             string s = CommonUtils.OpenFileReturnPath(StringPool.GetString16(), StringPool.GetString17());
-            // Whatever OpenFileReturnPath returns replaces the text, including an empty result.
-            IrradiancePathBox.Text = s;
+            // A cancelled dialog returns an empty path, which keeps the path already chosen.
+            if (!string.IsNullOrEmpty(s))
+                IrradiancePathBox.Text = s;
         }
 
         private void btnLightCache_OnClick(object sender, RoutedEventArgs e)
         {
             string s = CommonUtils.OpenFileReturnPath(StringPool.GetString18(), StringPool.GetString19());
-            LightCachePathBox.Text = s;
+            if (!string.IsNullOrEmpty(s))
+                LightCachePathBox.Text = s;
         }
         private void btnCommit_OnClick(object sender, RoutedEventArgs e)
         {
