@@ -31,12 +31,12 @@ namespace VELTATIA.Utils
 
                 // 检查小数点的数量
                 int decimalPointCount = strValue.Count(c => c == '.');
-                // Assumes the extra dot was the last character typed and drops it. For example,
-                // "1.2." returns "1.2" as a string.
+                // Assumes the extra dot was the last character typed and drops it before parsing.
+                // For example, "1.2." returns 1.2.
                 if (decimalPointCount > 1)
                 {
                     // 删除多余的小数点
-                    return strValue.Substring(0, strValue.Length - 1);
+                    strValue = strValue.Substring(0, strValue.Length - 1);
                 }
 
                 // 检查小数点位于末尾的情况
@@ -52,10 +52,10 @@ namespace VELTATIA.Utils
                 }
 
                 // 尝试将字符串转换为 double 类型
-                if (double.TryParse(strValue, out var doubleValue))
+                if (double.TryParse(strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var doubleValue))
                 {
-                    // Parsed with the current culture, unlike Convert, which formats with the
-                    // invariant culture.
+                    // Parsed with the invariant culture, the one Convert formats with, so '.' is
+                    // the decimal point whatever the current culture.
                     return doubleValue;
                 }
             }
