@@ -337,12 +337,6 @@ namespace VELTATIA
             {
                 LogEntry.WriteInfo(string.Format(StringPool.GetString54(), e)); //写进日志
             }
-
-            // RenderString is the first argument to every ini read and write, so each renderer
-            // family and each version keeps its own saved choices. It takes ThirdPart as it stands
-            // when this runs. UpdateConfigs, which reads ThirdPart from the registry, runs after
-            // this both at start-up and on refresh.
-            RenderString = isVR ? StringPool.GetString56() + MaxVersion + ThirdPart : StringPool.GetString55() + MaxVersion + ThirdPart;
         }
 
         /// <summary>
@@ -418,6 +412,10 @@ namespace VELTATIA
             //更新客户端版本配置
             string version = Convert.ToString(RegistryOperator.ReadeRgistryValue(StringPool.GetString59(), StringPool.GetString60()));
             ThirdPart = Convert.ToString(RegistryOperator.ReadeRgistryValue(StringPool.GetString59(), StringPool.GetString61()));
+            // RenderString is the first argument to every ini read and write, so each renderer
+            // family and each version keeps its own saved choices. It is built once ThirdPart has
+            // been read, so start-up and refresh use the same section.
+            RenderString = isVR ? StringPool.GetString56() + MaxVersion + ThirdPart : StringPool.GetString55() + MaxVersion + ThirdPart;
             versionTextBlock.Text = StringPool.GetString62() + (isVR ? StringPool.GetString64() : StringPool.GetString63()) + version;
 
             LogEntry.WriteInfo(StringPool.GetString65()); //写进日志
@@ -1055,7 +1053,7 @@ namespace VELTATIA
 
         private void SettingRenderer_Click(object sender, ButtonClickEventArgs e)
         {
-            if (e.SelectedPlugin != null || e.SelectedPlugin.Count != 0)
+            if (e.SelectedPlugin != null && e.SelectedPlugin.Count != 0)
             {
                 //只要操作后的界面发生改变就进行设置
                 filePluginRadio.IsChecked = true;
@@ -1458,7 +1456,7 @@ namespace VELTATIA
                     if (fileSize >= filesizelimit * standardOriginalFilesizelimit)
                     {
                         LogEntry.WriteInfo(StringPool.GetString142()); //写进日志
-                        result = CustomMessageBox.ShowOk(filesizelimittips, StringPool.GetString7());
+                        result = CustomMessageBox.ShowOk(string.Format(filesizelimittips, filesizelimit), StringPool.GetString7());
                         if (result == CustomMessageBoxResult.OK)
                         {
                             startRenderButton.IsEnabled = true;
@@ -1693,7 +1691,7 @@ namespace VELTATIA
                     if (fileSize >= filesizelimit * standardOriginalFilesizelimit)
                     {
                         LogEntry.WriteInfo(StringPool.GetString178()); //写进日志
-                        result = CustomMessageBox.ShowOk(filesizelimittips, StringPool.GetString179());
+                        result = CustomMessageBox.ShowOk(string.Format(filesizelimittips, filesizelimit), StringPool.GetString179());
                         if (result == CustomMessageBoxResult.OK)
                         {
                             startRenderButton.IsEnabled = true;
