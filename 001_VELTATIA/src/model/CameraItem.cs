@@ -155,11 +155,11 @@ namespace VELTATIA.model
                 }
                 _height = value;
                 OnPropertyChanged("height");
-                // Panorama 1 forces 2:1. Width is written directly to the field to avoid
-                // re-entering the width setter.
+                // Panorama 1 forces 2:1. Width goes through its setter, whose clamp to 32768 then
+                // brings the height back to half of it.
                 if (panorama == 1)
                 {
-                    _width = _height * 2;
+                    width = _height * 2;
                     OnPropertyChanged("width");
                 }
                 else
@@ -286,17 +286,17 @@ namespace VELTATIA.model
                 else if (_photonMode == 1)
                 {
                     // Mode 1 shows the irradiance and light-cache file names joined as
-                    // "a.vrmap;b.vrlmap". If irrName is empty, the light-cache name is appended to
-                    // whatever text is already present.
+                    // "a.vrmap;b.vrlmap", or the one name that is set.
                     var irrName = CommonUtils.GetFileNameWithExtention(_irradiance);
                     var lcnName = CommonUtils.GetFileNameWithExtention(_lightCache);
+                    _photonModeString = "";
                     if (!string.IsNullOrEmpty(irrName))
                     {
                         _photonModeString = irrName;
                     }
                     if (!string.IsNullOrEmpty(lcnName))
                     {
-                        _photonModeString += ";" + lcnName;
+                        _photonModeString += (string.IsNullOrEmpty(irrName) ? "" : ";") + lcnName;
                     }
                     // Falls back to LCName only when neither file name produced any text.
                     if (string.IsNullOrEmpty(_photonModeString))
