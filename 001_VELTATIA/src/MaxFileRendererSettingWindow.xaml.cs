@@ -215,12 +215,12 @@ namespace VELTATIA
             RendererComboBox.SelectedIndex = -1;
             RendererComboBox.SelectedIndex = Renderers.IndexOf(q);
             ListL.Remove(s);
-            // Keeps one chosen plugin per renderer by replacing an earlier entry that contains the
-            // key. Contains is a substring test. The break is needed because removing while the
-            // foreach continues throws InvalidOperationException.
+            // Keeps one chosen plugin per renderer by replacing an earlier entry whose renderer,
+            // the text before its first space, is the key. The break is needed because removing
+            // while the foreach continues throws InvalidOperationException.
             foreach (string id in ListR)
             {
-                if (id.Contains(q))
+                if (id.Substring(0, id.IndexOf(' ')) == q)
                 {
                     ListR.Remove(id);
                     break;
