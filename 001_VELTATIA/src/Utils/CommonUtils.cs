@@ -68,7 +68,7 @@ namespace VELTATIA.Utils
                     return child as T;
                 else
                 {
-                    T result = FindVisualChildByName<T>(child, name);
+                    T result = FindVisualChildByName<T>(VisualTreeHelper.GetChild(parent, i), name);
                     if (result != null)
                         return result;
                 }
@@ -222,11 +222,12 @@ namespace VELTATIA.Utils
                 if (string.IsNullOrEmpty(plugin)) break;
                 string pluginKey = plugin.Split('|')[0];
                 string pluginVersion = plugin.Split('|')[1];
-                // The versions are then ordered with the default string comparer, not as numbers.
+                // The versions are then ordered part by part as numbers: each part is padded with
+                // zeros, so "10" sorts after "9".
                 string[] pluginVersionArry = pluginVersion.Split(',');
 
                 //将插件版本号从小到大排列
-                var arrList = pluginVersionArry.OrderBy(e => e);
+                var arrList = pluginVersionArry.OrderBy(e => string.Join(".", e.Split('.').Select(part => part.PadLeft(10, '0'))));
                 List<PluginInfo> plugininfoList = new List<PluginInfo>();
                 foreach (var pluVersion in arrList)
                 {
