@@ -28,9 +28,9 @@ namespace VELTATIA.Utils
             string path = Path.Combine(logPath, fileName); //日志文件路径
             if (File.Exists(path))
             {
-                if (path.Length > 10485760)
+                if (new FileInfo(path).Length > 10485760)
                 {
-                    File.Move(path, Directory.GetCurrentDirectory() + DateTime.Now.TimeOfDay.ToString() + "-max中文已汉化日志.txt");
+                    File.Move(path, Path.Combine(Directory.GetCurrentDirectory(), DateTime.Now.TimeOfDay.ToString().Replace(':', '-') + "-max中文已汉化日志.txt"));
                     File.Create(path).Dispose();
                 }
             }
