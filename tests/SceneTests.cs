@@ -67,7 +67,7 @@ namespace Tests
             Assert.Equal("3ds Max 2022", vr.software);
             Assert.Equal(new List<string> { "3DSMAX_SERVICE_PACK=1" }, vr.custom.env_vars);
             Assert.Contains("fenmeZo.mse", host.Scripts());
-            Assert.Contains("getOutputPath \"D:\\RenderResult\";", host.Scripts());
+            Assert.Contains("getOutputPath \"D:\\\\RenderResult\";", host.Scripts());
         }
 
         [Fact]
@@ -108,10 +108,11 @@ namespace Tests
         [Fact]
         public void RenderOutputGoesToTheResolvedEngine()
         {
+            host.Scene(OpenScene("V_Ray_5__update_2"));
+            Assert.True(analyzer.Resolve(1));
             var scene = OpenScene("Corona_8");
             host.Scene(scene);
             Assert.True(analyzer.Resolve(2));
-            analyzer.vrParamInfo = new VRParams();
             scene["getOutputPath"] = @"D:\out\hall2.exr";
             scene["recordBitmapValue()"] = "bitmap-info";
             host.Scene(scene);

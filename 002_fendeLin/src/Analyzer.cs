@@ -130,8 +130,8 @@ namespace fendeLin
             string bitmapInfo = parserMSObject.ExecuteStringMaxscriptQuery(pf);
             string outputFile = GetRenderOutput();
             // A non-null outputFile marks which engine was initialised, since Init* sets it to ""
-            // on success and a fresh object leaves it null. VRay is checked first, so it wins if
-            // both were parsed.
+            // on success and a fresh object leaves it null. A Corona parse clears the VRay params,
+            // so VRay, checked first, is set only when it was parsed last.
             if (vrParamInfo.outputFile != null)
             {
                 vrParamInfo.outputFile = outputFile;
@@ -157,8 +157,9 @@ namespace fendeLin
         {
             initParserMs();
             string resultDir = ClientHandler.GetResultTypeDir();
-            // resultDir is inserted verbatim between double quotes in the MaxScript source.
-            string code = "parserFile__ = parserFile();parserFile__.getOutputPath " + "\"" + resultDir + "\";";
+            // resultDir goes between double quotes in the MaxScript source, with its backslashes
+            // and quotes escaped so that MaxScript reads the path as it is.
+            string code = "parserFile__ = parserFile();parserFile__.getOutputPath " + "\"" + resultDir?.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\";";
             string str = parserMSObject.ExecuteStringMaxscriptQuery(code);
             LogEntry.WriteInfo("获取渲染输出文件:" + str);
             return str;
@@ -256,6 +257,7 @@ namespace fendeLin
             string spVer = maxScriptFunction.GetMaxSpVer();
 
             crParamInfo = new CRParams();
+            vrParamInfo = new VRParams();
             crParamInfo.pluginType = 1;
             crParamInfo.name = maxScriptFunction.GetRenderJobName();
             crParamInfo.pluginVersion = GetCurrentPluginVersion();
