@@ -33,8 +33,7 @@ namespace fendeLin
                 LogEntry.WriteInfo("Auto Load ManagedServices error:"+ex.ToString());
                 try
                 {
-                    // Both fallbacks run one after the other. If both load, the "Old" assembly's
-                    // type is the one kept.
+                    // The "New" assembly is tried first; the "Old" one only when New gave no type.
                     string managedNewPath = ClientHandler.GetInstallDir() + "\\scripts\\3dsmax\\ManagedServicesNew.dll";
                     LogEntry.WriteInfo("Try Load ManagedServices New: " + managedNewPath);
                     Assembly managedNew = Assembly.LoadFrom(managedNewPath);
@@ -48,6 +47,7 @@ namespace fendeLin
                 }
                 try
                 {
+                    if (MaxscriptSDKClass != null) return;
                     string managedOldPath = ClientHandler.GetInstallDir() + "\\scripts\\3dsmax\\ManagedServicesOld.dll";
                     LogEntry.WriteInfo("Try Load ManagedServices Old: " + managedOldPath);
                     Assembly managedNew = Assembly.LoadFrom(managedOldPath);
