@@ -17,6 +17,7 @@ namespace Tests
             Assert.Equal("VRay", match.name);
             Assert.Equal("5.1.3", match.version);
             Assert.Equal("5.1.2", match.originalVersion);
+            Assert.Equal("5.9", Assert.Single(PluginMatch._comparePluginInfo("VRay|5.0", "VRay|4.0,5.9")).version);
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace fendeLin
             }
             return "";
         }
-        static int VersionDistance(string version1, string version2)
+        static long VersionDistance(string version1, string version2)
         {
             // The second argument is only treated as a format argument, so the output is just the
             // concatenated text.
@@ -78,12 +78,12 @@ namespace fendeLin
             Array.Resize(ref v1, length);
             Array.Resize(ref v2, length);
             //计算两个版本号之间的差距
-            int distance = 0;
+            long distance = 0;
             for (int i = 0; i < length; i++)
             {
-                // The distance ignores position weight, so 4.0 and 3.9 are 10 apart while 4.0 and
-                // 4.3 are only 3 apart.
-                distance += Math.Abs(v1[i] - v2[i]);
+                // Each part weighs 10000 times the part after it, so a different major version is
+                // farther than any minor difference: 5.0 is nearer to 5.9 than to 4.0.
+                distance = distance * 10000 + Math.Abs(v1[i] - v2[i]);
             }
             return distance;
         }
