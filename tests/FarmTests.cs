@@ -38,12 +38,14 @@ namespace Tests
         }
 
         [Fact]
-        public void SpeedModesAreNullWhenTheCodeRequestFails()
+        public void SpeedModesNeedTheWholeClientToken()
         {
             host.Settings("token", "");
             try
             {
                 Assert.Null(ClientHandler.GetSpeedMode());
+                host.Settings("token", "bG9jYWw=");
+                Assert.NotNull(ClientHandler.GetSpeedMode());
             }
             finally
             {

@@ -96,9 +96,9 @@ namespace fendeLin
         public static string GetHttpResponse(string url, int Timeout, List<string> headers = null, string ctype = "text/html;charset=UTF-8")
         {
             // Asking for Tls13 makes the setter throw where the runtime or OS does not support it.
-            // The catch then retries with the older protocols added. This repeats on every
-            // request.
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls | SecurityProtocolType.Ssl3; }
+            // The catch then retries with Tls12 and the older TLS versions, without Tls13. This
+            // repeats on every request.
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
             request.ContentType = ctype;
@@ -114,10 +114,9 @@ namespace fendeLin
             {
                 foreach (string kv in headers)
                 {
-                    // Each header is given as "name=value" and split on every '='. A value that
-                    // itself contains '=' gives more than two parts, and the header is then sent
-                    // with an empty value. An entry with no '=' is also sent empty.
-                    string[] arr = kv.Split('=');
+                    // Each header is given as "name=value" and split at the first '=', so a value
+                    // may itself contain '='. An entry with no '=' is sent empty.
+                    string[] arr = kv.Split(new[] { '=' }, 2);
                     if (arr.Length == 2)
                         request.Headers[arr[0]] = arr[1];
                     else
@@ -144,7 +143,7 @@ namespace fendeLin
         public static string CreatePostHttpResponse(string url, int Timeout = 10000, List<string> headers = null, string paramters = null)
         {
             string sContent = "";
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls | SecurityProtocolType.Ssl3; }
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/json";
@@ -156,7 +155,7 @@ namespace fendeLin
             {
                 foreach (string kv in headers)
                 {
-                    string[] arr = kv.Split('=');
+                    string[] arr = kv.Split(new[] { '=' }, 2);
                     if (arr.Length == 2)
                         request.Headers[arr[0]] = arr[1];
                     else
@@ -193,7 +192,7 @@ namespace fendeLin
         public static HttpWebResponse CreatePostHttpResponseReturnResp(string url, int Timeout = 10000, List<string> headers = null, string paramters = null)
         {
             string sContent = "";
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls | SecurityProtocolType.Ssl3; }
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/json";
@@ -205,7 +204,7 @@ namespace fendeLin
             {
                 foreach (string kv in headers)
                 {
-                    string[] arr = kv.Split('=');
+                    string[] arr = kv.Split(new[] { '=' }, 2);
                     if (arr.Length == 2)
                         request.Headers[arr[0]] = arr[1];
                     else
