@@ -390,6 +390,7 @@ namespace fendeLin
 
     ////Camera 参数
     ////场景中相机信息
+    [DataContract]
     public class CameraInfo
     {
         /// <summary>
