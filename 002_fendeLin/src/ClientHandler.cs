@@ -316,6 +316,7 @@ namespace fendeLin
             {
                 Console.WriteLine("连接服务器失");
                 errorMessage = ex.ToString();
+                s.Close();
                 return "01";
             }
 
@@ -387,6 +388,8 @@ namespace fendeLin
                 return "01";
           
             }
+            s.Shutdown(SocketShutdown.Both);
+            s.Close();
             LogEntry.WriteInfo("发送完毕.");
             return "00";
 
