@@ -12,6 +12,7 @@ namespace fendeLin.maxScripts
         public string maxFunctionModuleName;
         public maxScriptLoader(string maxScriptPath) 
         {
+            this.maxScriptPath = maxScriptPath;
             // When the file is missing, msContent and maxFunctionModuleName stay null, and excute
             // passes null to the host.
             if (FileHelper.FileExists(maxScriptPath)) 
