@@ -129,12 +129,17 @@ namespace fendeLin
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             Stream myResponseStream = response.GetResponseStream();
             StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
-            string retString = myStreamReader.ReadToEnd();
-
-
-            response.Close();
-            myStreamReader.Close();
-            myResponseStream.Close();
+            string retString;
+            try
+            {
+                retString = myStreamReader.ReadToEnd();
+            }
+            finally
+            {
+                response.Close();
+                myStreamReader.Close();
+                myResponseStream.Close();
+            }
 
             return retString;
 
