@@ -160,7 +160,6 @@ namespace VELTATIA.model
                 if (panorama == 1)
                 {
                     width = _height * 2;
-                    OnPropertyChanged("width");
                 }
                 else
                 {
