@@ -8,7 +8,7 @@ namespace Properties
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources2 {
+    internal class Resources {
         
         /// <summary>
         /// Null until the ResourceManager getter first runs.
@@ -18,7 +18,7 @@ namespace Properties
         private static global::System.Globalization.CultureInfo resourceCulture;
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Resources2() {
+        internal Resources() {
         }
         
         /// <summary>
@@ -31,7 +31,7 @@ namespace Properties
                 if (object.ReferenceEquals(resourceMan, null)) {
                     // This name must match the embedded resource's manifest name in this assembly.
                     // A mismatch surfaces only when a string is looked up.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PreCGDemo.Properties.Resources", typeof(Resources2).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PreCGDemo.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
