@@ -89,8 +89,8 @@ namespace fendeLin
         /// <returns></returns>
         static string GetCurrentPluginVersion()
         {
-            Assembly asscll = System.Reflection.Assembly.GetExecutingAssembly();
-            string fileVersion = asscll.GetName().Version.ToString();
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            string fileVersion = assembly.GetName().Version.ToString();
             return fileVersion;
         }
 

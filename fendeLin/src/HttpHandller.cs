@@ -91,14 +91,14 @@ namespace fendeLin
     public class HttpHandller
     {
         private static readonly SecurityProtocolType tlsProtocal = SecurityProtocolType.Tls12;
-        private static readonly SecurityProtocolType httpProtocal = SecurityProtocolType.Tls13;
+        private static readonly SecurityProtocolType tls13Protocal = SecurityProtocolType.Tls13;
         //带请求头 的GET
         public static string GetHttpResponse(string url, int Timeout, List<string> headers = null, string ctype = "text/html;charset=UTF-8")
         {
             // Asking for Tls13 makes the setter throw where the runtime or OS does not support it.
             // The catch then retries with Tls12 and the older TLS versions, without Tls13. This
             // repeats on every request.
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | tls13Protocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
             request.ContentType = ctype;
@@ -148,7 +148,7 @@ namespace fendeLin
         public static string CreatePostHttpResponse(string url, int Timeout = 10000, List<string> headers = null, string paramters = null)
         {
             string sContent = "";
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | tls13Protocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/json";
@@ -197,7 +197,7 @@ namespace fendeLin
         public static HttpWebResponse CreatePostHttpResponseReturnResp(string url, int Timeout = 10000, List<string> headers = null, string paramters = null)
         {
             string sContent = "";
-            try { ServicePointManager.SecurityProtocol = tlsProtocal | httpProtocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
+            try { ServicePointManager.SecurityProtocol = tlsProtocal | tls13Protocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/json";

@@ -19,12 +19,12 @@ namespace fendeLin
         {
             // If ProgramData is unset, the null concatenates as empty, and the path becomes rooted
             // at the current drive.
-            string AAA = Environment.GetEnvironmentVariable("ProgramData");
-            string pathTemp = AAA + @"\CUDATEC\RC\VELTATIA";
-            DirectoryInfo dir1 = new DirectoryInfo(pathTemp);
-            if (!dir1.Exists)
+            string programData = Environment.GetEnvironmentVariable("ProgramData");
+            string pathTemp = programData + @"\CUDATEC\RC\VELTATIA";
+            DirectoryInfo logDir = new DirectoryInfo(pathTemp);
+            if (!logDir.Exists)
             {
-                dir1.Create();
+                logDir.Create();
             }
             logPath = pathTemp;
 

@@ -50,9 +50,9 @@ namespace fendeLin
                     if (MaxscriptSDKClass != null) return;
                     string managedOldPath = ClientHandler.GetInstallDir() + "\\scripts\\3dsmax\\ManagedServicesOld.dll";
                     LogEntry.WriteInfo("Try Load ManagedServices Old: " + managedOldPath);
-                    Assembly managedNew = Assembly.LoadFrom(managedOldPath);
-                    LogEntry.WriteInfo("Load in ManagedServices: " + managedNew.FullName);
-                    MaxscriptSDKClass = managedNew.GetType("ManagedServices.MaxscriptSDK");
+                    Assembly managedOld = Assembly.LoadFrom(managedOldPath);
+                    LogEntry.WriteInfo("Load in ManagedServices: " + managedOld.FullName);
+                    MaxscriptSDKClass = managedOld.GetType("ManagedServices.MaxscriptSDK");
                     LogEntry.WriteInfo("load ManagedServices end.");
                 }
                 catch (Exception ex2)

@@ -72,33 +72,33 @@ namespace fendeLin.maxScripts
 
                 if ((string)jtName == planName)
                 {
-                    foreach (JToken A in jtParam)
+                    foreach (JToken param in jtParam)
                     {
-                        strParamsList.Add((string)A["paramName"]);
+                        strParamsList.Add((string)param["paramName"]);
                         strParamsList.Add(",");
-                        strParamsList.Add((string)A["paramSelect"]);
+                        strParamsList.Add((string)param["paramSelect"]);
                         strParamsList.Add(",");
-                        if ((string)A["paramValue1"] != "")
+                        if ((string)param["paramValue1"] != "")
                         {
-                            strParamsList.Add((string)(A["paramValue1"]));
+                            strParamsList.Add((string)(param["paramValue1"]));
                         }
                         else
                         {
                             strParamsList.Add("null");
                         }
                         strParamsList.Add(",");
-                        if ((string)A["paramValue2"] != "")
+                        if ((string)param["paramValue2"] != "")
                         {
-                            strParamsList.Add((string)(A["paramValue2"]));
+                            strParamsList.Add((string)(param["paramValue2"]));
                         }
                         else
                         {
                             strParamsList.Add("null");
                         }
                         strParamsList.Add(",");
-                        strParamsList.Add((string)A["schemeId"]);
+                        strParamsList.Add((string)param["schemeId"]);
                         strParamsList.Add(",");
-                        strParamsList.Add((string)A["status"]);
+                        strParamsList.Add((string)param["status"]);
                         strParamsList.Add("|");
                     }
                     break;
@@ -141,11 +141,11 @@ namespace fendeLin.maxScripts
                 if ((string)jtChargeRender != "")
                 {
                     JArray chargeRender = JArray.Parse((string)jtChargeRender);//进行jsonText转换
-                    foreach (JToken B in chargeRender)
+                    foreach (JToken charge in chargeRender)
                     {
-                        string sss = (string)B["speed"];
+                        string speed = (string)charge["speed"];
 
-                        chargeRenderList.Add(sss);
+                        chargeRenderList.Add(speed);
                     }
                 }
                 // Only plans with exactly one speed entry are listed; plans with none or several
@@ -209,9 +209,9 @@ namespace fendeLin.maxScripts
 
                         return WHSize;
                     }
-                    catch (Exception z)
+                    catch (Exception ex)
                     {
-                        Console.WriteLine("获取到最大分辨率限制 Error :" + z.ToString());
+                        Console.WriteLine("获取到最大分辨率限制 Error :" + ex.ToString());
                         return 0;
                     }
                 }
@@ -278,9 +278,9 @@ namespace fendeLin.maxScripts
                 if ((string)jtName == planName && (string)jtChargeRender != "")
                 {
                     JArray chargeRender = JArray.Parse((string)jtChargeRender);//进行jsonText转换
-                    foreach (JToken B in chargeRender)
+                    foreach (JToken charge in chargeRender)
                     {
-                        int speedNum = (int)B["speed"];
+                        int speedNum = (int)charge["speed"];
                         Console.WriteLine(string.Format("当前方案名:{0},速度模式{1}", planName, speedNum));
                         LogEntry.WriteInfo(string.Format("当前方案名:{0},速度模式{1}", planName, speedNum));
 
