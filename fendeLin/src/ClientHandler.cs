@@ -54,7 +54,7 @@ namespace fendeLin
         public static void thirdKey(int thrid = 0)
         {
             thirdKeyR = thrid;
-            LogEntry.WriteInfo(string.Format("监测第三方插件ID: {0}",thrid)); ;
+            LogEntry.WriteInfo(string.Format("监测第三方插件ID: {0}",thrid));
             LogEntry.WriteInfo(string.Format("监测第三方插件ID thirdKeyR : {0}", thirdKeyR));
 
             if (thrid==0)

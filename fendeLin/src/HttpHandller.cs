@@ -196,7 +196,6 @@ namespace fendeLin
         // 带请求头的POST --自定义Content-Type
         public static HttpWebResponse CreatePostHttpResponseReturnResp(string url, int Timeout = 10000, List<string> headers = null, string paramters = null)
         {
-            string sContent = "";
             try { ServicePointManager.SecurityProtocol = tlsProtocal | tls13Protocal; } catch { ServicePointManager.SecurityProtocol = tlsProtocal | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls; }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";

@@ -54,7 +54,7 @@ namespace VELTATIA.Utils
             StringBuilder temp = new StringBuilder(255);
             // The 255-character buffer holds at most 254 characters, so longer values are cut. A
             // missing key or section yields an empty string.
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             return temp.ToString();
         }
     }

@@ -52,7 +52,7 @@ namespace fendeLin.maxScripts
             // Backslashes and quotes are escaped so the command survives as a MaxScript string
             // literal.
             string hiddenDOSCommand = "HiddenDOSCommand(\"" + dosString.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
-            string ret = maxSDKHandler.ExecuteStringMaxscriptQuery(hiddenDOSCommand);
+            maxSDKHandler.ExecuteStringMaxscriptQuery(hiddenDOSCommand);
             // Always returns null. The query's return value is ignored.
             return null;
         }
@@ -138,7 +138,6 @@ namespace fendeLin.maxScripts
               return b
             );_GetMaxSPVersion();";
             string ret = maxSDKHandler.ExecuteStringMaxscriptQuery(maxScript);
-            maxSaver s = new maxSaver();
             return ret;
         }
 
