@@ -49,7 +49,7 @@ namespace VELTATIA
         private MaxFileRendererSettingWindow maxFileRendererSettingWindow = null;
         private int speedRateLimit = -1;
         private float giVrayScaleValue = -1f;
-        private float giRedshiftScaleValue = -1f;
+        private float gammaValue = -1f;
         private string speedRenderName = StringPool.GetString14();
         int filesizelimit = 6;  //单文件限制大小
         /// <summary>
@@ -169,7 +169,7 @@ namespace VELTATIA
                 // Both renderer families take the gamma read in UpdateBasicConfig. A value of -1
                 // means the scene has none, and it stays -1 unless the gamma panel is enabled at
                 // submit.
-                OriginVRParamInfo.gamma = giRedshiftScaleValue;
+                OriginVRParamInfo.gamma = gammaValue;
                 SceneFilePath = OriginVRParamInfo.sceneFile;
                 // Float division gives the aspect: 1920/1080 is about 1.7778, and a zero height
                 // yields infinity or NaN rather than an exception. activate == 1 marks cameras
@@ -203,7 +203,7 @@ namespace VELTATIA
             else
             {
                 OriginCRParamInfo = analyzer.crParamInfo;
-                OriginCRParamInfo.gamma = giRedshiftScaleValue;
+                OriginCRParamInfo.gamma = gammaValue;
                 SceneFilePath = OriginCRParamInfo.sceneFile;
 
                 foreach (var item in OriginCRParamInfo.rows)
@@ -297,10 +297,10 @@ namespace VELTATIA
             // If reading gamma throws, the previous value and panel state remain.
             try
             {
-                giRedshiftScaleValue = maxScriptFunction.GetRenderGamma();
+                gammaValue = maxScriptFunction.GetRenderGamma();
                 // -1 means the scene has no gamma. The matching gamma panel is dimmed and
                 // disabled, and submit then leaves the param gamma unchanged.
-                if (giRedshiftScaleValue == -1)
+                if (gammaValue == -1)
                 {
                     if (isVR)
                     {
@@ -317,19 +317,19 @@ namespace VELTATIA
                 {
                     // Truncates to two decimals to match the slider's 0.01 ticks, so 2.2199
                     // becomes 2.21, not 2.22.
-                    giRedshiftScaleValue = (float)Math.Truncate(Convert.ToDouble(giRedshiftScaleValue) * 100) / 100;
-                    LogEntry.WriteInfo(string.Format(StringPool.GetString53(), giRedshiftScaleValue)); //写进日志
+                    gammaValue = (float)Math.Truncate(Convert.ToDouble(gammaValue) * 100) / 100;
+                    LogEntry.WriteInfo(string.Format(StringPool.GetString53(), gammaValue)); //写进日志
                     if (isVR)
                     {
                         vrGammaGrid.IsEnabled = true;
                         vrGammaGrid.Opacity = 1;
-                        vrGammaSlider.Value = giRedshiftScaleValue;
+                        vrGammaSlider.Value = gammaValue;
                     }
                     else
                     {
                         crGammaGrid.IsEnabled = true;
                         crGammaGrid.Opacity = 1;
-                        crGammaSlider.Value = giRedshiftScaleValue;
+                        crGammaSlider.Value = gammaValue;
                     }
                 }
             }
@@ -780,7 +780,7 @@ namespace VELTATIA
             }
         }
 
-        //选择方案，更新redshift面板
+        //选择方案，更新corona面板
         private void speedModePhotonInit(string val)
         {
             if (!isVR)
@@ -1123,7 +1123,7 @@ namespace VELTATIA
         }
 
         /// <summary>
-        /// 选择redshift渲染输出
+        /// 选择corona渲染输出
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -1311,8 +1311,8 @@ namespace VELTATIA
                 var isOutputAO = vrAoCheckBox.IsChecked == true ? 1 : 0;
                 var isOutputMaterial = vrMtlCheckBox.IsChecked == true ? 1 : 0;
                 var isOutputPSD = vrComposeCheckBox.IsChecked == true ? 1 : 0;
-                string ra = Convert.ToString(vrAoRadiusSlider.Value);
-                string rb = Convert.ToString(vrAoSubdivSlider.Value);
+                string aoRadius = Convert.ToString(vrAoRadiusSlider.Value);
+                string aoSubdivs = Convert.ToString(vrAoSubdivSlider.Value);
                 OriginVRParamInfo.pluginType = 1; //0：无插件渲染，1：需要插件渲染
                 OriginVRParamInfo.rgbChannel = isOutputRGB;
                 OriginVRParamInfo.aoChannel = isOutputAO;
@@ -1322,8 +1322,8 @@ namespace VELTATIA
                 // keeps its resolved values.
                 if (vrAoCheckBox.IsChecked == true)
                 {
-                    OriginVRParamInfo.custom.vr_ao_mat_tex_radius = ra;
-                    OriginVRParamInfo.custom.vr_ao_mat_tex_subdivs = rb;
+                    OriginVRParamInfo.custom.vr_ao_mat_tex_radius = aoRadius;
+                    OriginVRParamInfo.custom.vr_ao_mat_tex_subdivs = aoSubdivs;
                 }
 
                 //配置gamma调节
@@ -1576,8 +1576,8 @@ namespace VELTATIA
                 var aoChannel = crAoCheckBox.IsChecked == true ? 1 : 0;
                 var outputMtlChannel = crMtlCheckBox.IsChecked == true ? 1 : 0;
                 var outputPSD = crComposeCheckBox.IsChecked == true ? 1 : 0;
-                var redshiftcr_ao_mat_tex_radius = Convert.ToString(crAoRadiusSlider.Value);
-                var redshiftcr_ao_mat_tex_subdivs = Convert.ToString(crAoSubdivSlider.Value);
+                var aoRadius = Convert.ToString(crAoRadiusSlider.Value);
+                var aoSubdivs = Convert.ToString(crAoSubdivSlider.Value);
                 OriginCRParamInfo.rgbChannel = rgbChannel;
                 OriginCRParamInfo.aoChannel = aoChannel;
                 OriginCRParamInfo.outputMtlChannel = outputMtlChannel;
@@ -1585,8 +1585,8 @@ namespace VELTATIA
                 OriginCRParamInfo.pluginType = 1;
                 if (crAoCheckBox.IsChecked == true)
                 {
-                    OriginCRParamInfo.custom.cr_ao_mat_tex_radius = redshiftcr_ao_mat_tex_radius;
-                    OriginCRParamInfo.custom.cr_ao_mat_tex_subdivs = redshiftcr_ao_mat_tex_subdivs;
+                    OriginCRParamInfo.custom.cr_ao_mat_tex_radius = aoRadius;
+                    OriginCRParamInfo.custom.cr_ao_mat_tex_subdivs = aoSubdivs;
                 }
                 // Gamma is sent only when the scene had one; otherwise the -1 from ResolveScene
                 // stays. Time below goes out in seconds, so 2.5 h becomes 9000.
